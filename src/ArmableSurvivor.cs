@@ -68,7 +68,7 @@ public class ArmableSurvivor : MonoBehaviour
 				}
 				
 				// Update animations to use proper weapon type
-				this.animationManager.WeaponCategory = (weapon == null ? Weapon.WeaponCategory.TYPE_UNARMED : weapon.category);
+				this.animationManager.WeaponCategory = (weapon == null ? Weapon.WeaponCategory.None : weapon.category);
 			}
 		}
 	}

@@ -18,7 +18,7 @@ public class BombPlacementDragSource : MonoBehaviour {
 			isFirstUpdate = false;
 		}
 		
-		if (Globals.Instance.deployment != Globals.Deployment.Separate && Input.GetMouseButtonDown(0)) {
+		if (Globals.Instance.deployment != Globals.DeploymentType.Separate && Input.GetMouseButtonDown(0)) {
 			if (Input.mousePosition.x >= rect.xMin && Input.mousePosition.y >= rect.yMin && Input.mousePosition.x <= rect.xMax && Input.mousePosition.y <= rect.yMax) {
 				OnMouseDown();
 			}

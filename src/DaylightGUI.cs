@@ -373,6 +373,7 @@ public class DaylightGUI : MonoBehaviour {
 					int num = (int)temporaryWeaponInventory[w];
 					w.NumInInventory = num;
 				}
+				itemsFound.Clear();
 			
 				foreach (Weapon w in Globals.Instance.Weapons) {
 					if (Globals.Instance.NightsSurvived >= w.minFindDay) {

@@ -9,7 +9,10 @@ public class Globals : MonoBehaviour {
 	public enum DeploymentType {
 		DesktopDeployment,
 		MobileDeployment,
-		iPadDeployment
+		iPadDeployment,
+		Demo,
+		Separate,
+		FreeDeployment
 	}
 	public enum GameMode {
 		Search,
@@ -285,6 +288,7 @@ public class Globals : MonoBehaviour {
 	}
 	
 	public void DeleteSavedGame(){
+		PlayerPrefs.DeleteAll();
 	}
 	
 	/// <summary>

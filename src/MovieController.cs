@@ -12,7 +12,7 @@ public class MovieController : MonoBehaviour {
 	private void Start() {
 		
 		// Only the Demo deployment keeps this object.
-		if (Globals.Instance.deployment != Globals.Deployment.Demo) {
+		if (Globals.Instance.deployment != Globals.DeploymentType.Demo) {
 			Destroy(gameObject);
 		}
 	}

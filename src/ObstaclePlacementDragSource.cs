@@ -16,7 +16,7 @@ public class ObstaclePlacementDragSource : MonoBehaviour {
 			isFirstUpdate = false;
 		}
 		// Not available in the Demo deployment.
-		if (Globals.Instance.deployment != Globals.Deployment.Demo && Input.GetMouseButtonDown(0)) {
+		if (Globals.Instance.deployment != Globals.DeploymentType.Demo && Input.GetMouseButtonDown(0)) {
 			if (Input.mousePosition.x >= rect.xMin) {
 				if (Input.mousePosition.y >= rect.yMin) {
 					if (Input.mousePosition.x <= rect.xMax) {

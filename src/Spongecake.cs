@@ -37,7 +37,7 @@ public class Spongecake : MonoBehaviour {
 		if (Input.GetMouseButtonDown(0))
 		{
             RaycastHit cakeHit = new RaycastHit();
-            if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0.0f)), out cakeHit, float.PositiveInfinity, 1 << (int)Globals.LayerNames.Spongecake))
+            if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0.0f)), out cakeHit, float.PositiveInfinity, 1 << DefenseModeGlobals.LayerSpongecake))
 			{
 				if (cakeHit.collider != null && cakeHit.collider.gameObject == gameObject && (Globals.Instance.bombSelected == false))
 				{
@@ -139,7 +139,7 @@ public class Spongecake : MonoBehaviour {
                     }
 
                     // make sure we're on the right layer
-                    gameObject.layer = (int)Globals.LayerNames.Spongecake;
+                    gameObject.layer = DefenseModeGlobals.LayerSpongecake;
                 }
 
                 isDragging = value;

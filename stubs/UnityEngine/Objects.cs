@@ -130,6 +130,9 @@ namespace UnityEngine {
 			return null;
 		}
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
+		public Component[] GetComponents(Type type) {
+			return components.FindAll(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray();
+		}
 		public Component GetComponentInChildren(Type type) {
 			Component c = isActive ? GetComponent(type) : null;
 			if (c == null) {
@@ -199,6 +202,7 @@ namespace UnityEngine {
 
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
+		public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
 		public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
 
 		/// <summary>
