@@ -247,20 +247,23 @@ namespace UnityEngine {
 		}
 
 		private static void DestroyNow(Object obj) {
-			if (obj.isDestroyed) {
-				return;
-			}
 			GameObject go = obj as GameObject;
-			if (go == null && obj is Transform) {
+			if (obj is Transform) {
 				go = ((Transform)obj).gameObject;
+			}
+			if (obj.isDestroyed || (go != null && go.isDestroyed)) {
+				return;
 			}
 			if (go != null) {
 				foreach (Transform child in go.transform) {
 					DestroyNow(child.gameObject);
 				}
 				foreach (Component c in go.components.ToArray()) {
-					DestroyNow(c);
+					if (!(c is Transform)) {
+						DestroyNow(c);
+					}
 				}
+				go.transform.isDestroyed = true;
 				go.isDestroyed = true;
 				if (go.transform.parent != null) {
 					go.transform.parent.children.Remove(go.transform);

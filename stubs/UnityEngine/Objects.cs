@@ -216,7 +216,7 @@ namespace UnityEngine {
 				BindingFlags flags = BindingFlags.Instance | BindingFlags.DeclaredOnly | BindingFlags.Public |
 					(isEngineType ? BindingFlags.NonPublic : 0);
 				foreach (FieldInfo field in t.GetFields(flags)) {
-					if (!field.IsNotSerialized && !field.IsInitOnly) {
+					if ((field.Attributes & FieldAttributes.NotSerialized) == 0 && !field.IsInitOnly) {
 						field.SetValue(this, remap(field.GetValue(source)));
 					}
 				}
