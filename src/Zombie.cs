@@ -24,6 +24,7 @@ public class Zombie : MonoBehaviour {
 	private float nextAttackTime;
 	private float burnDamage;
 	private bool isDead = false;
+	private bool isCounted = false;
 	private BillboardAnimationManager animationManager;
 	private Biped biped;
 	
@@ -47,6 +48,13 @@ public class Zombie : MonoBehaviour {
 	
 	public void Update() {
 		if (isDead) {
+			// A death is counted on the frame after it, so that whatever dealt the blow can go on
+			// walking the list of zombies.
+			if (!isCounted) {
+				isCounted = true;
+				DefenseModeGlobals.Instance.UnregisterZombie(this);
+				Globals.Instance.HandleZombieKilled(this);
+			}
 			return;
 		}
 		if (isBurning) {
@@ -181,8 +189,6 @@ public class Zombie : MonoBehaviour {
 		hitPoints -= damage;
 		if (hitPoints <= 0) {
 			isDead = true;
-			DefenseModeGlobals.Instance.UnregisterZombie(this);
-			Globals.Instance.HandleZombieKilled(this);
 			animationManager.CurrentAnimation = BillboardAnimation.AnimationName.Dying;
 			Destroy(gameObject, 1f);
 		}

@@ -22,7 +22,7 @@ namespace Game.Tests {
 		public static readonly Vector2 EquipDone = new Vector2(422, 297), ScrollDown = new Vector2(95, 20), EquipHelp = new Vector2(240, 298);
 		// Night: the drag sources, the delete target and the help button.
 		public static readonly Vector2 SandbagSource = new Vector2(29, 282), BombSource = new Vector2(29, 230), SpongecakeSource = new Vector2(29, 179);
-		public static readonly Vector2 MolotovButton = new Vector2(29, 128), DeleteTarget = new Vector2(451, 32);
+		public static readonly Vector2 BurnButton = new Vector2(29, 128), DeleteTarget = new Vector2(451, 32);
 
 		public static string NewDataFolder() {
 			string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
