@@ -158,7 +158,7 @@ namespace GamePlayer {
 		}
 
 		private static GameObject MakeFoundItem(string name) {
-			GameObject go = MakeWeapon(name, Weapon.WeaponCategory.None, 0, 0, 0, 0, 0, 0, 0, 0.06f, 0);
+			GameObject go = MakeWeapon(name, Weapon.WeaponCategory.None, 0, 0, 0, 0, 0, 0, 0, 0.15f, 0);
 			((Weapon)go.GetComponent(typeof(Weapon))).isFoundItem = true;
 			return go;
 		}

@@ -59,7 +59,6 @@ namespace UnityEngine {
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) {
 			this.name = name;
 			ownTransform = new Transform();
@@ -253,8 +252,6 @@ namespace UnityEngine {
 		[NonSerialized] private Transform parentTransform;
 		[NonSerialized] internal List<Transform> children = new List<Transform>();
 
-		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
 		public Vector3 lossyScale {
 			get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
 		}
@@ -311,7 +308,6 @@ namespace UnityEngine {
 			}
 			return null;
 		}
-		public int childCount { get { return children.Count; } }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
 }

@@ -79,19 +79,6 @@ namespace UnityEngine {
 		}
 	}
 
-	public class CapsuleCollider : Collider {
-		public Vector3 center;
-		public float radius = 0.5f;
-		public float height = 2;
-		internal override Bounds WorldBox {
-			get {
-				Vector3 c = transform.position + center;
-				Vector3 half = new Vector3(radius, height / 2, radius);
-				return new Bounds(c - half, c + half);
-			}
-		}
-	}
-
 	/// <summary>Collides as the box around its mesh's bounds.</summary>
 	public class MeshCollider : Collider {
 		public Mesh sharedMesh;

@@ -7,8 +7,8 @@ using System.IO;
 using System.Text;
 
 namespace UnityEngine {
-	public enum SystemLanguage { English, French, German, Spanish, Italian, Japanese, Unknown }
-	public enum KeyCode { None, Escape, Menu, Return, Space }
+	public enum SystemLanguage { English, French, German }
+	public enum KeyCode { Escape, Menu }
 	public enum iPhoneMovieControlMode { Full, Minimal, CancelOnTouch, Hidden }
 	public enum iPhoneMovieScalingMode { None, AspectFit, AspectFill, Fill }
 

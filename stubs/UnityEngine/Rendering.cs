@@ -10,7 +10,6 @@ namespace UnityEngine {
 
 	/// <summary>A blank placeholder texture, known by its name.</summary>
 	public class Texture2D : Texture {
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public Texture2D(string name) { this.name = name; }
 	}
 
@@ -114,10 +113,8 @@ namespace UnityEngine {
 
 	/// <summary>Orthographic cameras only.</summary>
 	public class Camera : Behaviour {
-		public bool orthographic = true;
 		public float orthographicSize = 5;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000;
 		public float aspect { get { return Screen.width / (float)Screen.height; } }
 
 		/// <summary>The enabled camera of an active object tagged "MainCamera".</summary>
