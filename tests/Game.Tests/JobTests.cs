@@ -172,6 +172,10 @@ namespace Game.Tests {
 			foreach (Obstacle sandbag in All(typeof(Obstacle))) {
 				Assert.Equal("SandbagsNorthwest", sandbag.renderer.material.mainTexture.name);
 			}
+			Drag(session, Cell(10, 7), Cell(10, 9));
+			Drag(session, Cell(10, 9), DeleteTarget);
+			Assert.Equal(7, G.NumSandbagsToPlace);
+			Assert.Equal(new Vector3(9.5f, 0.3f, 7.5f), ((Obstacle)Assert.Single(All(typeof(Obstacle)))).transform.position);
 			Drag(session, BombSource, Cell(9, 3));
 			Drag(session, SpongecakeSource, Cell(10, 3));
 			Assert.Equal(0, G.NumBombsToPlace);
