@@ -101,7 +101,7 @@ public class Human : MonoBehaviour {
 	/// The weapon's accuracy, less the survivor's miss chance, less the burst spread for every shot
 	/// after the first of a burst, scaled by mojo (50 is neutral, 100 doubles it).
 	/// </summary>
-	public float HitChance(bool isFirstShotOfBurst) {
+	private float HitChance(bool isFirstShotOfBurst) {
 		float chance = weapon.accuracy - vitals.shotAccuracy;
 		if (!isFirstShotOfBurst) {
 			chance -= weapon.burstShotSpread;
