@@ -461,14 +461,11 @@ namespace GamePlayer {
 			ground.layer = DefenseModeGlobals.LayerGround;
 			((BoxCollider)ground.collider).center = new Vector3(GridX / 2f, -0.5f, GridZ / 2f);
 			((BoxCollider)ground.collider).size = new Vector3(GridX, 1, GridZ);
-			// Walls just past the left and right edges close the battlefield, so that no path leaves
-			// it on one side to come back on the other.
 			float[,] walls = Walls[layout];
-			for (int i = -2; i < walls.GetLength(0); i++) {
-				Vector3 center = i < 0 ? new Vector3(i == -2 ? -0.5f : GridX + 0.5f, 0.5f, GridZ / 2f) : new Vector3(walls[i, 0], 0.5f, walls[i, 1]);
-				GameObject wall = Object("Wall", center, typeof(BoxCollider));
+			for (int i = 0; i < walls.GetLength(0); i++) {
+				GameObject wall = Object("Wall" + (i + 1), new Vector3(walls[i, 0], 0.5f, walls[i, 1]), typeof(BoxCollider));
 				wall.layer = DefenseModeGlobals.LayerVoid;
-				((BoxCollider)wall.collider).size = i < 0 ? new Vector3(1, 1, GridZ) : new Vector3(walls[i, 2], 1, walls[i, 3]);
+				((BoxCollider)wall.collider).size = new Vector3(walls[i, 2], 1, walls[i, 3]);
 			}
 			GameObject zombie = Host.Asset(() => {
 				GameObject z = new GameObject("Zombie", typeof(BillboardAnimationManager), typeof(Biped), typeof(Billboard), typeof(SphereCollider));

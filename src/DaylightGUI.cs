@@ -368,6 +368,7 @@ public class DaylightGUI : MonoBehaviour {
 				temporaryWeaponInventory[w] = w.NumInInventory;
 			}
 			bool loop = true;
+			bool isAnotherFindable = false;
 			while(loop) {
 				foreach (Weapon w in Globals.Instance.Weapons) {
 					int num = (int)temporaryWeaponInventory[w];
@@ -387,6 +388,7 @@ public class DaylightGUI : MonoBehaviour {
 						}
 						
 						float odds = w.findChancePerDay * effectiveSearchHours;
+						isAnotherFindable |= odds > 0 && w.NumInInventory < 4 && w.weaponName != "9mm Glock 17";
 						
 						// No weapon goes above 4 in inventory, and a single search finds at most 4
 						// items.
@@ -402,7 +404,8 @@ public class DaylightGUI : MonoBehaviour {
 				}
 				
 				// Don't allow player to get through game with only Glock...throw in another weapon when requested.
-				loop = totalSearchHours > 0 && !Globals.Instance.IsPaid && (itemsFound.Count == 0 || (itemsFound.Count == 1 && ((Weapon)itemsFound[0]).weaponName == "9mm Glock 17")); 	
+				// A pass is drawn again only while something besides the Glock can still be found.
+				loop = isAnotherFindable && totalSearchHours > 0 && !Globals.Instance.IsPaid && (itemsFound.Count == 0 || (itemsFound.Count == 1 && ((Weapon)itemsFound[0]).weaponName == "9mm Glock 17")); 	
 			}
 		}
 		Globals.Instance.SaveGame();

@@ -359,11 +359,13 @@ public class DefenseModeGlobals : MonoBehaviour
     public void RegisterSpongecake (Spongecake spongecake) {
         if (!spongecakes.Contains (spongecake)) {
             spongecakes.Add (spongecake);
+            zombieTargets = null;
         }
     }
 
     public void UnregisterSpongecake (Spongecake spongecake) {
         spongecakes.Remove (spongecake);
+        zombieTargets = null;
     }
 
     public Pathfinder Pathfinder {
@@ -480,8 +482,8 @@ public class DefenseModeGlobals : MonoBehaviour
     }
 
     /// <summary>
-    /// Targets are all spongecakes followed by all humans, rebuilt lazily after the human list
-    /// changes.
+    /// Targets are all spongecakes followed by all humans, rebuilt lazily after the human or
+    /// spongecake list changes.
     /// </summary>
     private void BuildZombieTargets () {
         zombieTargets = new ArrayList ();

@@ -205,13 +205,16 @@ public class Globals : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Resets all progress to the starting stock and survivors, then returns to the new-or-load
-	/// scene.
+	/// Returns to the new-or-load scene, then resets all progress to the starting stock and
+	/// survivors. The mode changes first, so what a night records and credits as it ends is reset
+	/// too.
 	/// </summary>
 	public void PlayAgain (){
+		CurrentGameMode = GameMode.NewOrLoad;
 		placedObstacles = new Hashtable();
 		placedSurvivors = new Hashtable();
 		placedBombs = new Hashtable();
+		placedSpongecakes = new Hashtable();
 		nightsStayed = new Hashtable();
 		nightLastStayed = new Hashtable();
 		environmentHeat = new Hashtable();
@@ -224,7 +227,6 @@ public class Globals : MonoBehaviour {
 		numSpongecakesToPlace = 1;
 		numMolotovsToThrow = 2;
 		SetDefaults();
-		CurrentGameMode = GameMode.NewOrLoad;
 	}
 	
 	/// <summary>
@@ -537,6 +539,7 @@ public class Globals : MonoBehaviour {
 				nightLastStayed[envName] = value;
 			}
 			count = ReadInt32();
+			environmentHeat = new Hashtable();
 			for(int i = 0; i < count; i++){
 				string envName = ReadString();
 				float value = ReadSingle();
@@ -556,6 +559,7 @@ public class Globals : MonoBehaviour {
 				}
 			}
 			count = ReadInt32();
+			equippedSurvivors = new ArrayList();
 			for(int i = 0; i < count; i ++){
 				EquippedSurvivor survivor = new EquippedSurvivor();
 				survivor.SurvivorName = ReadString();

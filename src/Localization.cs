@@ -91,8 +91,8 @@ public class Localization : MonoBehaviour {
 	
 	private void LoadStrings(TextAsset asset) {
 		string s = asset.text;
-		// Split on '\n' only, so a CRLF file leaves '\r' on each value.
-		string[] lines = s.Split(new char[] {'\n'} ,System.StringSplitOptions.RemoveEmptyEntries);
+		// Split on '\r' and '\n' alike, so a CRLF file and blank lines leave no empty lines.
+		string[] lines = s.Split(new char[] {'\r', '\n'} ,System.StringSplitOptions.RemoveEmptyEntries);
 		foreach (string line in lines) {
 			// An '=' inside a value cuts the value off there, and a line without '=' throws on
 			// keyValueArray[1].

@@ -22,8 +22,8 @@ public class Molotov : MonoBehaviour {
 			Destroy(wickEmitter);
 		}
 		else {
-			// Zero horizontal velocity keeps the bottle still, so it never falls or explodes.
-			if (velocity.x != 0) {
+			// The bottle stays still until SetTargetPoint gives it a velocity.
+			if (velocity != Vector3.zero) {
 				velocity.y -= 9.8f * Time.deltaTime;
 				transform.position = new Vector3(transform.position.x + velocity.x * Time.deltaTime, transform.position.y + velocity.y * Time.deltaTime, transform.position.z + velocity.z * Time.deltaTime);
 				transform.RotateAround(transform.position, Camera.mainCamera.transform.forward, 300 * Time.deltaTime);

@@ -49,8 +49,9 @@ public class Pathfinder : MonoBehaviour {
 		int x = (int)(pos.x / nodeSize);
 		int z = (int)(pos.z / nodeSize);
 
-		// Only the upper bounds are tested. The int cast truncates toward zero.
-		return x < numberOfNodesX &&
+		// The int cast truncates toward zero, so the lower bounds are tested on the position.
+		return pos.x >= 0 && pos.z >= 0 &&
+				x < numberOfNodesX &&
 				z < numberOfNodesZ;
 	}
 
@@ -71,7 +72,8 @@ public class Pathfinder : MonoBehaviour {
 			forcedDirty = false;
 		}
 
-		if (pendingRequests.Count > 0) {
+		// Requests wait for the nodes that the first LateUpdate builds.
+		if (pendingRequests.Count > 0 && nodes != null) {
 			// Process one request per frame
 			CalcPath((PathRequest)pendingRequests[0]);
 			pendingRequests.RemoveAt(0);
@@ -464,7 +466,10 @@ public class PathNode : System.IComparable {
 	public System.Collections.IEnumerable Neighbors {
 		get {
 			// The offsets walk around the eight surrounding cells. South is +numberOfNodesX,
-			// followed by SE, E, NE, N, NW, W and SW.
+			// followed by SE, E, NE, N, NW, W and SW. The first and last columns have no cells to
+			// their west and east: the index there would wrap to the other end of a row.
+			bool hasEast = GridX < pathfinder.numberOfNodesX - 1;
+			bool hasWest = GridX > 0;
 			int neighborIndex = index + pathfinder.numberOfNodesX;
 			
 			// "South"
@@ -475,49 +480,49 @@ public class PathNode : System.IComparable {
 			neighborIndex++;
 
 			// "Southeast"
-			if (neighborIndex < pathfinder.NumberOfNodes) {
+			if (hasEast && neighborIndex < pathfinder.NumberOfNodes) {
 				yield return pathfinder.nodes[neighborIndex];
 			}
 			
 			neighborIndex -= pathfinder.numberOfNodesX;
 
 			// "East"
-			if (neighborIndex < pathfinder.NumberOfNodes) {
+			if (hasEast && neighborIndex < pathfinder.NumberOfNodes) {
 				yield return pathfinder.nodes[neighborIndex];
 			}
 			
 			neighborIndex-=pathfinder.numberOfNodesX;
 
 			// "Northeast"
-			if (neighborIndex > 0) {
+			if (hasEast && neighborIndex >= 0) {
 				yield return pathfinder.nodes[neighborIndex];
 			}
 			
 			neighborIndex--;
 
 			// "North"
-			if (neighborIndex > 0) {
+			if (neighborIndex >= 0) {
 				yield return pathfinder.nodes[neighborIndex];
 			}
 			
 			neighborIndex--;
 
 			// "Northwest"
-			if (neighborIndex > 0) {
+			if (hasWest && neighborIndex >= 0) {
 				yield return pathfinder.nodes[neighborIndex];
 			}
 			
 			neighborIndex+=pathfinder.numberOfNodesX;
 
 			// "West"
-			if (neighborIndex > 0) {
+			if (hasWest && neighborIndex >= 0) {
 				yield return pathfinder.nodes[neighborIndex];
 			}
 			
 			neighborIndex+=pathfinder.numberOfNodesX;
 
 			// "Southwest"
-			if (neighborIndex < pathfinder.NumberOfNodes) {
+			if (hasWest && neighborIndex < pathfinder.NumberOfNodes) {
 				yield return pathfinder.nodes[neighborIndex];
 			}
 		}

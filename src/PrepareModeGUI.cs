@@ -82,9 +82,9 @@ public class PrepareModeGUI : MonoBehaviour
 		float x = DefenseModeGlobals.Instance.Pathfinder.nodeSize/2;
 		
 		float xx = val;
-		// For negative values % is negative, so the result always moves upward toward the next
-		// step.
-		float yy = val % x;
+		// The remainder is taken toward minus infinity, so it is never negative and negative
+		// values round to the nearest step too.
+		float yy = val - Mathf.FloorToInt(val / x) * x;
 		
 		if (yy < x/2)
 		{

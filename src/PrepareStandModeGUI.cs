@@ -212,11 +212,13 @@ public class PrepareStandModeGUI : MonoBehaviour
 		if (bombBeingDragged != null)
 		{
 			((Bomb)bombBeingDragged.GetComponent(typeof(Bomb))).IsDragging = false;
+			bombBeingDragged = null;
 		}
 
 		if (spongecakeBeingDragged != null)
 		{
 			((Spongecake)spongecakeBeingDragged.GetComponent(typeof(Spongecake))).IsDragging = false;
+			spongecakeBeingDragged = null;
 		}
 
 		// If the object has no Obstacle component, the old drag flags are cleared but
@@ -260,6 +262,7 @@ public class PrepareStandModeGUI : MonoBehaviour
 	public void BeginBombPlacement(GameObject bomb) {
 		if (obstacleBeingDragged != null) {
 			((Obstacle)obstacleBeingDragged.GetComponent(typeof(Obstacle))).IsDragging = false;
+			obstacleBeingDragged = null;
 		}
 
 		if (bombBeingDragged != null) {
@@ -268,6 +271,7 @@ public class PrepareStandModeGUI : MonoBehaviour
 
 		if (spongecakeBeingDragged != null) {
 			((Spongecake)spongecakeBeingDragged.GetComponent(typeof(Spongecake))).IsDragging = false;
+			spongecakeBeingDragged = null;
 		}
 
 		Bomb b = bomb.GetComponent(typeof(Bomb)) as Bomb;
@@ -300,10 +304,12 @@ public class PrepareStandModeGUI : MonoBehaviour
 	public void BeginSpongecakePlacement(GameObject spongecake) {
 		if (obstacleBeingDragged != null) {
 			((Obstacle)obstacleBeingDragged.GetComponent(typeof(Obstacle))).IsDragging = false;
+			obstacleBeingDragged = null;
 		}
 
 		if (bombBeingDragged != null) {
 			((Bomb)bombBeingDragged.GetComponent(typeof(Bomb))).IsDragging = false;
+			bombBeingDragged = null;
 		}
 
 		if (spongecakeBeingDragged != null) {

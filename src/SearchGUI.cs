@@ -308,6 +308,7 @@ public class SearchGUI : MonoBehaviour {
         }
 
         bool isReshuffling = true; // intentionally loop at least once
+        bool isAnotherFindable = false;
         while (isReshuffling) {
             // add weapons each day with chance provided for each weapon
 
@@ -329,6 +330,7 @@ public class SearchGUI : MonoBehaviour {
                         ratio = 0.166f;
                     }
                     float chance = weapon.findChancePerDay * ratio;
+                    isAnotherFindable |= chance > 0 && weapon.NumInInventory < 4 && weapon.weaponName != "9mm Glock 17";
 
                     // No weapon goes above 4 in inventory.
                     if (UnityEngine.Random.value <= chance && weapon.NumInInventory < 4) {
@@ -344,7 +346,8 @@ public class SearchGUI : MonoBehaviour {
             }
 
             // If the player is not paid and they haven't found anything, reshuffle.
-            if ( ! Globals.Instance.IsPaid && (itemsFound.Count == 0 ||
+            // A pass is drawn again only while something besides the Glock can still be found.
+            if (isAnotherFindable && ! Globals.Instance.IsPaid && (itemsFound.Count == 0 ||
                  (itemsFound.Count == 1 && ((Weapon)itemsFound[0]).weaponName == "9mm Glock 17"))
                 ) {
                 isReshuffling = true;

@@ -25,6 +25,12 @@ public class Survivor : MonoBehaviour {
         Globals.Instance.OnGameModeChanged -= modeChangeHandler;
     }
 
+    // Enabled again after OnDisable, the survivor listens again; Start runs only once.
+    public void OnEnable() {
+        Globals.Instance.OnGameModeChanged -= modeChangeHandler;
+        Globals.Instance.OnGameModeChanged += modeChangeHandler;
+    }
+
     public bool IsDead {
         get {
             return isDead;
@@ -81,10 +87,9 @@ public class Survivor : MonoBehaviour {
             EquippedSurvivor survivor = new EquippedSurvivor();
             survivor.SurvivorName = survivorName;
 
-            // The default weapon is written to the field, not the property, so the label is left
-            // as it was.
+            // The default weapon goes through the property, so the label shows it too.
             if (weapon == null) {
-                weapon = Globals.Instance.GetWeapon(ArmSurvivorsGUI.Instance.defaultWeaponName);
+                Weapon = Globals.Instance.GetWeapon(ArmSurvivorsGUI.Instance.defaultWeaponName);
             }
 
             survivor.Weapon = weapon;

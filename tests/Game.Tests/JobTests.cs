@@ -301,17 +301,7 @@ namespace Game.Tests {
 		public void TheSingleSliderSearchSetsHoursResolvesAndPagesTheFinds() {
 			Session session = NewGame();
 			ToDaylight(session);
-			GameObject.Find("DaylightGUI").active = false;
-			SearchGUI search = new GameObject("SearchGUI").AddComponent<SearchGUI>();
-			search.moonImage = new GameObject("Moon", typeof(GUITexture)).guiTexture;
-			search.sunImage = new GameObject("Sun", typeof(GUITexture)).guiTexture;
-			search.backgroundMask = new GameObject("Mask", typeof(GUITexture)).guiTexture;
-			search.searchHoursText = new GameObject("SearchHours", typeof(GUIText)).guiText;
-			search.setupHoursText = new GameObject("SetupHours", typeof(GUIText)).guiText;
-			search.searchResultsHeader = new GameObject("Header", typeof(GUIText)).guiText;
-			search.searchResultText = new GameObject("Result", typeof(GUIText)).guiText;
-			search.searchResultImage = new GameObject("ResultImage", typeof(GUITexture)).guiTexture;
-			session.Frames(1);
+			SearchGUI search = SingleSliderSearch(session);
 			Assert.Equal(16, G.NumSandbagsToPlace);
 			session.Drag(100, 100, 100 + 480 * 2 / 18f, 100);
 			Assert.Equal("Search time: 10 hours", search.searchHoursText.text);
@@ -395,6 +385,10 @@ namespace Game.Tests {
 			session.Frames(20);
 			Assert.Null(GameObject.Find("Menu"));
 			Assert.False(G.IsMenuVisible);
+			// Play Again in the middle of a night keeps nothing of it.
+			ToNight(session);
+			Drag(session, SandbagSource, Cell(9, 7));
+			Drag(session, SpongecakeSource, Cell(10, 3));
 			G.SaveGame();
 			session.Key(KeyCode.Menu);
 			session.Frames(1);
@@ -402,6 +396,8 @@ namespace Game.Tests {
 			session.Frames(2);
 			Assert.False(G.SavedGameExists);
 			Assert.Equal(Globals.GameMode.NewOrLoad, G.CurrentGameMode);
+			Assert.Empty(G.GetRecordedObstacles());
+			Assert.Equal(1, G.NumSpongecakesToPlace);
 			session.Button("Easy");
 			session.Frames(40);
 			session.Key(KeyCode.Menu);
@@ -535,6 +531,8 @@ namespace Game.Tests {
 			session.Frames(1);
 			survivor.Weapon = Weapon("9mm Glock 17");
 			Assert.Equal("Token: 9mm Glock 17", figure.GetComponentInChildren(typeof(GUIText)).guiText.text);
+			figure.active = false;
+			figure.active = true;
 			ToNight(session);
 			Assert.Equal("9mm Glock 17", G.GetEquippedSurvivor("Token").Weapon.weaponName);
 			Assert.Equal("9mm Glock 17", Human("Token").Weapon.weaponName);

@@ -79,6 +79,22 @@ namespace Game.Tests {
 			session.Frames(40);
 		}
 
+		/// <summary>The single-slider search screen in place of the Daylight screen's own GUI.</summary>
+		public static SearchGUI SingleSliderSearch(Session session) {
+			GameObject.Find("DaylightGUI").active = false;
+			SearchGUI search = new GameObject("SearchGUI").AddComponent<SearchGUI>();
+			search.moonImage = new GameObject("Moon", typeof(GUITexture)).guiTexture;
+			search.sunImage = new GameObject("Sun", typeof(GUITexture)).guiTexture;
+			search.backgroundMask = new GameObject("Mask", typeof(GUITexture)).guiTexture;
+			search.searchHoursText = new GameObject("SearchHours", typeof(GUIText)).guiText;
+			search.setupHoursText = new GameObject("SetupHours", typeof(GUIText)).guiText;
+			search.searchResultsHeader = new GameObject("Header", typeof(GUIText)).guiText;
+			search.searchResultText = new GameObject("Result", typeof(GUIText)).guiText;
+			search.searchResultImage = new GameObject("ResultImage", typeof(GUITexture)).guiTexture;
+			session.Frames(1);
+			return search;
+		}
+
 		/// <summary>The screen point of the centre of a node of the night's grid.</summary>
 		public static Vector2 Cell(int x, int z) {
 			return new Vector2((x + 0.5f) * 480f / Scenes.GridX, (z + 0.5f) * 320f / Scenes.GridZ);

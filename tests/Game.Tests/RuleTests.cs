@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
@@ -68,6 +69,16 @@ namespace Game.Tests {
 			ArrayList again = PathBetween(session, new Vector3(2.6f, 0, 5.4f), new Vector3(6.4f, 0, 5.6f));
 			Assert.NotSame(straight, again);
 			Assert.Equal(straight.ToArray(), again.ToArray());
+
+			// No path wraps from one edge of the grid to the other, and the first node is a neighbour too.
+			Assert.Equal(Scenes.GridX, PathBetween(session, new Vector3(Scenes.GridX - 0.5f, 0, 5.5f), new Vector3(0.5f, 0, 6.5f)).Count);
+			Assert.True(Items(Defense.Pathfinder.nodes[Scenes.GridX + 1].Neighbors).Contains(Defense.Pathfinder.nodes[0]));
+
+			// A request made before the nodes are built waits for them.
+			Defense.Pathfinder.nodes = null;
+			Defense.DirtyAStar();
+			Assert.Equal(5, PathBetween(session, new Vector3(2.5f, 0, 4.5f), new Vector3(6.5f, 0, 4.5f)).Count);
+			NoErrors();
 		}
 
 		[Fact]
@@ -78,6 +89,8 @@ namespace Game.Tests {
 			Assert.Equal(3.5f, Defense.RoundToNode(3.1f), 4);
 			Assert.Equal(2f, Defense.RoundToNodeCorner(2.3f), 4);
 			Assert.Equal(3f, Defense.RoundToNodeCorner(2.6f), 4);
+			Assert.False(Defense.IsValidNodePos(new Vector3(-0.5f, 0, 3.5f)));
+			Assert.False(Defense.IsValidNodePos(new Vector3(3.5f, 0, -0.5f)));
 		}
 
 		[Fact]
@@ -125,6 +138,20 @@ namespace Game.Tests {
 			Assert.Equal(Globals.GameMode.Defeat, G.CurrentGameMode);
 			Assert.Equal(0, G.TotalZombiesKilled);
 			NoErrors();
+		}
+
+		[Fact]
+		public void AnEatenSpongecakeIsNoLongerATarget() {
+			Session session = NightAtTheAlley(0);
+			Drag(session, SpongecakeSource, Cell(14, 3));
+			session.Button("Done");
+			session.Frames(3);
+			Spongecake cake = (Spongecake)All(typeof(Spongecake))[0];
+			Defense.FindRandomTarget();
+			cake.TakeDamage(1000);
+			for (int i = 0; i < 40; i++) {
+				Assert.NotSame(cake.gameObject, Defense.FindRandomTarget());
+			}
 		}
 
 		[Fact]
@@ -318,6 +345,8 @@ namespace Game.Tests {
 			G.SaveGame();
 
 			G.PlayAgain();
+			G.SelectedEnvironmentName = "Attic";
+			Assert.Empty(G.GetRecordedSpongecakes());
 			G.Difficulty = 1;
 			G.LoadGame();
 			Assert.Equal(0.7f, G.Difficulty);
@@ -456,6 +485,26 @@ namespace Game.Tests {
 			Assert.Equal(2, Inventory() - before);
 			Assert.Equal(2, ShownFinds());
 			Assert.Equal(1, Weapon("Uzi").NumInInventory);
+		}
+
+		[Fact]
+		public void AnUnpaidSearchWithNothingBesidesTheGlockLeftToFindIsDrawnOnce() {
+			foreach (string search in new[] { "Done", "SEARCH" }) {
+				Session session = DaySearch(false, 393);
+				foreach (Weapon weapon in G.Weapons) {
+					weapon.findChancePerDay = 1;
+					weapon.NumInInventory = 4;
+				}
+				Weapon("9mm Glock 17").NumInInventory = 0;
+				if (search == "SEARCH") {
+					SingleSliderSearch(session);
+				}
+				Assert.True(Task.Run(() => {
+					session.Button(search);
+					session.Frames(40);
+				}).Wait(10000));
+				Assert.Equal(1, Weapon("9mm Glock 17").NumInInventory);
+			}
 		}
 
 		[Fact]
