@@ -33,7 +33,7 @@ public class Bomb : MonoBehaviour {
 	void Update () {
 		if (Globals.Instance.CurrentGameMode == Globals.GameMode.Prepare && isDragging) {
 			RaycastHit hit = new RaycastHit();
-			if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width,Input.mousePosition.y / Screen.height, 0)), out hit, Mathf.Infinity, 256)) {
+			if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width,Input.mousePosition.y / Screen.height, 0)), out hit, Mathf.Infinity, DefenseModeGlobals.LayerMaskGround)) {
 				Vector3 p = new Vector3(DefenseModeGlobals.Instance.RoundToNode(hit.point.x),0.1f, DefenseModeGlobals.Instance.RoundToNode(hit.point.z));
 				UpdatePosition(p);
 			}
@@ -42,7 +42,7 @@ public class Bomb : MonoBehaviour {
 		// throw click does not also select or fire a bomb.
 		if (Input.GetMouseButtonDown(0) && !DefenseModeGlobals.Instance.isMolotovLit && Time.time - DefenseModeGlobals.Instance.PreviousMolotovThrownTime > 2) {
 			RaycastHit hit = new RaycastHit();
-			if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width,Input.mousePosition.y / Screen.height, 0)), out hit, Mathf.Infinity, 32768) && (hit.collider != null && hit.collider.gameObject == this.gameObject)) {
+			if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width,Input.mousePosition.y / Screen.height, 0)), out hit, Mathf.Infinity, DefenseModeGlobals.LayerMaskBomb) && (hit.collider != null && hit.collider.gameObject == this.gameObject)) {
 				Globals.Instance.bombSelected = true;
 				OnMouseDown();
 			}
@@ -90,9 +90,9 @@ public class Bomb : MonoBehaviour {
 						float magnitude = direction.magnitude;
 						direction = direction.normalized;
 						Ray ray = new Ray(this.transform.position, direction);
-						// Damage applies only when nothing on layer mask 512 lies between the bomb
+						// Damage applies only when nothing on the obstacle layer lies between the bomb
 						// and the target height, so cover blocks the blast.
-						if (!Physics.Raycast(ray, out hit, magnitude, 512)) {
+						if (!Physics.Raycast(ray, out hit, magnitude, DefenseModeGlobals.LayerMaskObstacle)) {
 							zombie.TakeDamage(1000);
 						}
 					}
@@ -124,7 +124,7 @@ public class Bomb : MonoBehaviour {
 						float magnitude = direction.magnitude;
 						direction = direction.normalized;
 						Ray ray = new Ray(this.transform.position, direction);
-						if (!Physics.Raycast(ray, out hit, magnitude, 512)) {
+						if (!Physics.Raycast(ray, out hit, magnitude, DefenseModeGlobals.LayerMaskObstacle)) {
 						
 							Human humanScript = (Human)human.GetComponent(typeof(Human));
 							
@@ -146,9 +146,9 @@ public class Bomb : MonoBehaviour {
 		bool placedObject = false;
 		Vector3 pointToShowUI = placementPoint;
 		pointToShowUI.y = 0f;
-		// A 0.25-radius vertical capsule from height 0 to 20 tests the grid cell against mask
-		// 8704; any overlap marks the spot invalid and hides the mesh.
-		if (Physics.CheckCapsule(new Vector3(placementPoint.x,0,placementPoint.z), new Vector3(placementPoint.x,20,placementPoint.z), 0.25f, 8704)) {
+		// A 0.25-radius vertical capsule from height 0 to 20 tests the grid cell against the
+		// obstacle and void layers; any overlap marks the spot invalid and hides the mesh.
+		if (Physics.CheckCapsule(new Vector3(placementPoint.x,0,placementPoint.z), new Vector3(placementPoint.x,20,placementPoint.z), 0.25f, DefenseModeGlobals.LayerMaskObstacle | DefenseModeGlobals.LayerMaskVoid)) {
 			DefenseModeGlobals.Instance.ShowInvalidObstacleGUI(pointToShowUI);
 			if (meshRenderer != null) {
 				meshRenderer.enabled = false;
@@ -188,8 +188,8 @@ public class Bomb : MonoBehaviour {
 				if (value == true) {
 					
 					preDragPosition = this.transform.position;
-					// Layer 0 during the drag, then layer 15 after, takes the bomb out of the
-					// 32768 click raycast in Update while it is being moved.
+					// Layer 0 during the drag, then the bomb layer after, takes the bomb out of
+					// the click raycast in Update while it is being moved.
 					this.gameObject.layer = 0;
 				}
 				else {
@@ -214,7 +214,7 @@ public class Bomb : MonoBehaviour {
 						Destroy(this.gameObject);
 					}
 					
-					this.gameObject.layer = 15;					
+					this.gameObject.layer = DefenseModeGlobals.LayerBomb;					
 				}
 				
 				isDragging = value;

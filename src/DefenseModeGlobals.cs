@@ -455,7 +455,7 @@ public class DefenseModeGlobals : MonoBehaviour
 
     /// <summary>
     /// Picks the zombie with the fewest nodes left to its goal; zombies seeking a spongecake get
-    /// LayerBomb (15) added, so 10 nodes counts as 25.
+    /// 15 added, so 10 nodes counts as 25.
     /// </summary>
     public Zombie FindMostDangerousZombie () {
         Zombie result = mostDangerousZombie;
@@ -464,7 +464,7 @@ public class DefenseModeGlobals : MonoBehaviour
             int nodesRemaining = int.MaxValue;
             foreach (Zombie zombie in zombies) {
                 int zombieNodesRemaining = zombie.IsSeekingSpongecake ?
-                        zombie.NodesRemainingToGoal + DefenseModeGlobals.LayerBomb : 
+                        zombie.NodesRemainingToGoal + 15 : 
                         zombie.NodesRemainingToGoal;
                 if (zombieNodesRemaining < nodesRemaining) {
                     nodesRemaining = zombieNodesRemaining;

@@ -104,9 +104,9 @@ public class Molotov : MonoBehaviour {
 				// detection mask will have to do
 				
 				Ray ray = new Ray(transform.position, direction);
-				// Layer mask 512 is layer 9, the layer obstacle node colliders are set to;
+				// The obstacle layer is the one obstacle node colliders are set to;
 				// anything on it between the blast and the zombie's target height stops the burn.
-				if (!Physics.Raycast(ray, out hit, distance, 512)) {
+				if (!Physics.Raycast(ray, out hit, distance, DefenseModeGlobals.LayerMaskObstacle)) {
 					zombie.isBurning = true;
 				}
 				

@@ -74,9 +74,9 @@ public class Obstacle : MonoBehaviour {
 		Obstacle rightObstacle = null;
 		Obstacle topObstacle = null;
 		
-		// 0.75 of a node reaches adjacent cells only; every hit on layer 9 must carry a
-		// NodeCollider with its Obstacle set.
-		Collider[] colliders = Physics.OverlapSphere(transform.position, DefenseModeGlobals.Instance.Pathfinder.nodeSize * 0.75f, 512);
+		// 0.75 of a node reaches adjacent cells only; every hit on the obstacle layer must
+		// carry a NodeCollider with its Obstacle set.
+		Collider[] colliders = Physics.OverlapSphere(transform.position, DefenseModeGlobals.Instance.Pathfinder.nodeSize * 0.75f, DefenseModeGlobals.LayerMaskObstacle);
 		foreach (Collider collider in colliders) {
 			if (collider.gameObject != gameObject) {
 				NodeCollider nodeCollider = (NodeCollider) collider.gameObject.GetComponent(typeof(NodeCollider));
@@ -139,9 +139,8 @@ public class Obstacle : MonoBehaviour {
 				int dragOffset = 0;
 				
 				RaycastHit hit = new RaycastHit();
-				// Follows the cursor onto the ground on layer 8 (mask 256), snapped to the node
-				// grid.
-				if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, (Input.mousePosition.y + dragOffset) / Screen.height, 0)), out hit, float.PositiveInfinity, 256)) {
+				// Follows the cursor onto the ground layer, snapped to the node grid.
+				if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, (Input.mousePosition.y + dragOffset) / Screen.height, 0)), out hit, float.PositiveInfinity, DefenseModeGlobals.LayerMaskGround)) {
 					
 					Vector3 placementPoint = new Vector3(DefenseModeGlobals.Instance.RoundToNode(hit.point.x), 0.3f, DefenseModeGlobals.Instance.RoundToNode(hit.point.z));
 					UpdatePosition(placementPoint);
@@ -192,13 +191,13 @@ public class Obstacle : MonoBehaviour {
 		bool canPlaceObstacle = false;
 		if (!force) {
 			// check to see if there are any obstacles in the way
-			if (Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, 512)) {
+			if (Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, DefenseModeGlobals.LayerMaskObstacle)) {
 				canPlaceObstacle = true;
 			}
-			if (!canPlaceObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.6f, 8192)) {
+			if (!canPlaceObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.6f, DefenseModeGlobals.LayerMaskVoid)) {
 				canPlaceObstacle = true;
 			}
-			if (!canPlaceObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.51f, 2048)) {
+			if (!canPlaceObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.51f, DefenseModeGlobals.LayerMaskHuman)) {
 				canPlaceObstacle = true;
 			}
 		}
@@ -257,8 +256,8 @@ public class Obstacle : MonoBehaviour {
 			if (isDragging != value) {
 				if (value) {
 					preDragPosition = transform.position;
-					// Moving the node collider off layer 9 during the drag keeps the blocked-spot
-					// check and neighbours from finding this obstacle itself.
+					// Moving the node collider off the obstacle layer during the drag keeps the
+					// blocked-spot check and neighbours from finding this obstacle itself.
 					nodeCollider.layer = 0;
 				}
 				else {
@@ -285,8 +284,8 @@ public class Obstacle : MonoBehaviour {
 						// wasn't able to replace it
 						DestroyIncludingTools();
 					}
-					// Back on layer 9 so other obstacles and the blast raycast see it.
-					nodeCollider.layer = 9;
+					// Back on the obstacle layer so other obstacles and the blast raycast see it.
+					nodeCollider.layer = DefenseModeGlobals.LayerObstacle;
 				}
 				isDragging = value;
 			}

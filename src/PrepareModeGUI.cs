@@ -57,13 +57,13 @@ public class PrepareModeGUI : MonoBehaviour
 			hit = new RaycastHit();
 
 			Ray ray = Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0.0f)); 
-			if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << 8)) { // ground layer
+			if (Physics.Raycast(ray, out hit, Mathf.Infinity, DefenseModeGlobals.LayerMaskGround)) {
 				// The point is snapped to the grid on x and z, with height fixed at 2.5.
 				Vector3 placementPoint = new Vector3(RoundToNode(hit.point.x), 2.5f, RoundToNode(hit.point.z));
 				
 				// don't allow for obstacles to be placed overlapping other humans
 				// (this capsule is thin, in order to reduce false-positives)
-				if (!Physics.CheckCapsule(new Vector3(placementPoint.x, 0f, placementPoint.z), new Vector3(placementPoint.x, 20f, placementPoint.z), 2f, 1 << 9))
+				if (!Physics.CheckCapsule(new Vector3(placementPoint.x, 0f, placementPoint.z), new Vector3(placementPoint.x, 20f, placementPoint.z), 2f, DefenseModeGlobals.LayerMaskObstacle))
 				{
                 	// Only Sandbags places anything; picking BarbedWire enters placement mode but
                 	// creates nothing.

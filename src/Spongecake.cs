@@ -23,9 +23,9 @@ public class Spongecake : MonoBehaviour {
         {
             // Put spongecake at mouse position (floor layer)
             RaycastHit floorHit = new RaycastHit();
-            // Layer 8 only. The mouse pixels are divided by the screen size to get viewport
+            // Ground layer only. The mouse pixels are divided by the screen size to get viewport
             // coordinates.
-            if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0.0f)), out floorHit, float.PositiveInfinity, 1 << 8))
+            if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0.0f)), out floorHit, float.PositiveInfinity, DefenseModeGlobals.LayerMaskGround))
             {
                 // Snapped to the node grid, with y = 0.1 so the cake sits just above the floor.
                 Vector3 possiblePlacementPoint = new Vector3(DefenseModeGlobals.Instance.RoundToNode(floorHit.point.x), 0.1f, DefenseModeGlobals.Instance.RoundToNode(floorHit.point.z));
@@ -37,7 +37,7 @@ public class Spongecake : MonoBehaviour {
 		if (Input.GetMouseButtonDown(0))
 		{
             RaycastHit cakeHit = new RaycastHit();
-            if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0.0f)), out cakeHit, float.PositiveInfinity, 1 << DefenseModeGlobals.LayerSpongecake))
+            if (Physics.Raycast(Camera.mainCamera.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0.0f)), out cakeHit, float.PositiveInfinity, DefenseModeGlobals.LayerMaskSpongecake))
 			{
 				if (cakeHit.collider != null && cakeHit.collider.gameObject == gameObject && (Globals.Instance.bombSelected == false))
 				{
@@ -63,9 +63,9 @@ public class Spongecake : MonoBehaviour {
         Vector3 guiPlacementPoint = placementPoint;
         guiPlacementPoint.y = 0.0f;
 
-        // A spot is valid only when z >= 0, it is a valid node, and nothing on layers 9 or 13 lies
+        // A spot is valid only when z >= 0, it is a valid node, and nothing on the obstacle or void layer lies
         // in a vertical capsule of radius 0.25 from y = 0 to y = 20.
-        if ((placementPoint.z >= 0.0f) && DefenseModeGlobals.Instance.IsValidNodePos(placementPoint) && Physics.CheckCapsule(new Vector3(placementPoint.x, 0.0f, placementPoint.z), new Vector3(placementPoint.x, 20.0f, placementPoint.z), 0.5f * 0.5f, 1 << 9 | 1 << 13) == false)
+        if ((placementPoint.z >= 0.0f) && DefenseModeGlobals.Instance.IsValidNodePos(placementPoint) && Physics.CheckCapsule(new Vector3(placementPoint.x, 0.0f, placementPoint.z), new Vector3(placementPoint.x, 20.0f, placementPoint.z), 0.5f * 0.5f, DefenseModeGlobals.LayerMaskObstacle | DefenseModeGlobals.LayerMaskVoid) == false)
         {
             // Line of sight is good and not overlapping other objects
             DefenseModeGlobals.Instance.ShowValidObstacleGUI(guiPlacementPoint);
