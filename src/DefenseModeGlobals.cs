@@ -490,8 +490,8 @@ public class DefenseModeGlobals : MonoBehaviour
         foreach (Spongecake zombieCake in spongecakes) {
             zombieTargets.Add (zombieCake.gameObject);
         }
-        foreach (GameObject human2 in humans) {
-            zombieTargets.Add (human2);
+        foreach (GameObject human in humans) {
+            zombieTargets.Add (human);
         }
     }
 

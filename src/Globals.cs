@@ -598,20 +598,20 @@ public class Globals : MonoBehaviour {
 	/// 1 heat. All four mojo values are reset to 50.
 	/// </summary>
 	public void EndNight(){
-		int cc = 0;
+		int nights = 0;
 		if(nightsStayed.ContainsKey(selectedEnvironmentName)){
-			cc = (int)nightsStayed[selectedEnvironmentName];
+			nights = (int)nightsStayed[selectedEnvironmentName];
 		}
-		cc ++;
-		nightsStayed[selectedEnvironmentName] = cc;
+		nights ++;
+		nightsStayed[selectedEnvironmentName] = nights;
 		nightLastStayed[selectedEnvironmentName] = nightsSurvived;
 		// The keys are copied into a separate list first, because assigning into the Hashtable
 		// while enumerating its Keys would invalidate that enumerator.
-		ArrayList ee = new ArrayList();
+		ArrayList envNames = new ArrayList();
 		foreach(string envName in environmentHeat.Keys){
-			ee.Add(envName);	
+			envNames.Add(envName);	
 		}
-		foreach(string envName in ee){
+		foreach(string envName in envNames){
 			if(envName != selectedEnvironmentName){
 				float v = (float)environmentHeat[envName];
 				v-=0.33f;
@@ -1078,12 +1078,10 @@ public class Globals : MonoBehaviour {
 		}else{
 			zombieDefenseSkin = Resources.Load("ZombieDefGUISkin") as GUISkin;
 		}	
-		bool doHD = false;
-		// Devices reporting under 325 MB of memory get the plain prefabs. Despite the flag's name,
-		// the HD prefabs go to the rest.
-		doHD = SystemInfo.systemMemorySize < 325;
+		// Devices reporting under 325 MB of memory get the plain prefabs, and the rest the HD ones.
+		bool isLowMemory = SystemInfo.systemMemorySize < 325;
 
-		if(doHD){
+		if(isLowMemory){
 			isHD = false;
 			omaPrefab = Resources.Load("Oma") as GameObject;
 			tokenPrefab = Resources.Load("Token") as GameObject;

@@ -186,23 +186,22 @@ public class Obstacle : MonoBehaviour {
 		Vector3 guiPlacementPoint = placementPoint;
 		guiPlacementPoint.y = 0;
 		
-		// Despite its name, true here means the spot is blocked (obstacle layer 9, or layers 13
-		// and 11 with wider radii).
-		bool canPlaceObstacle = false;
+		// The spot is blocked by an obstacle, or with wider radii by a void or a human.
+		bool isBlocked = false;
 		if (!force) {
 			// check to see if there are any obstacles in the way
 			if (Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, DefenseModeGlobals.LayerMaskObstacle)) {
-				canPlaceObstacle = true;
+				isBlocked = true;
 			}
-			if (!canPlaceObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.6f, DefenseModeGlobals.LayerMaskVoid)) {
-				canPlaceObstacle = true;
+			if (!isBlocked && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.6f, DefenseModeGlobals.LayerMaskVoid)) {
+				isBlocked = true;
 			}
-			if (!canPlaceObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.51f, DefenseModeGlobals.LayerMaskHuman)) {
-				canPlaceObstacle = true;
+			if (!isBlocked && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.51f, DefenseModeGlobals.LayerMaskHuman)) {
+				isBlocked = true;
 			}
 		}
 		
-		if (canPlaceObstacle) {
+		if (isBlocked) {
 			DefenseModeGlobals.Instance.ShowInvalidObstacleGUI(guiPlacementPoint);
 			
 			if (meshRenderer != null) {

@@ -79,21 +79,21 @@ public class PrepareModeGUI : MonoBehaviour
 	{
 		// Rounds to the nearest multiple of half the pathfinder node size. With node size 4, the
 		// step is 2, so 2.9 gives 2 and 3.1 gives 4.
-		float x = DefenseModeGlobals.Instance.Pathfinder.nodeSize/2;
+		float step = DefenseModeGlobals.Instance.Pathfinder.nodeSize/2;
 		
-		float xx = val;
+		float result = val;
 		// The remainder is taken toward minus infinity, so it is never negative and negative
 		// values round to the nearest step too.
-		float yy = val - Mathf.FloorToInt(val / x) * x;
+		float remainder = val - Mathf.FloorToInt(val / step) * step;
 		
-		if (yy < x/2)
+		if (remainder < step/2)
 		{
-			xx = val - yy;
+			result = val - remainder;
 		} else {
-			xx = val + (x-yy);
+			result = val + (step-remainder);
 		}
 		
-		return xx;
+		return result;
 	}
 	
 	// OnGUI is called for rendering and handling GUI events
