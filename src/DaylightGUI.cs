@@ -242,10 +242,9 @@ public class DaylightGUI : MonoBehaviour {
 	
 	public void UpdateViewedItem(int index) {
 		Weapon item = (Weapon)itemsFound[index];
-		int size = 64;
+		int size = 128;
 		searchResultText.text = item.weaponName;
 		searchResultImage.texture = item.panelTexture;
-		size = 128;
 		searchResultImage.gameObject.transform.position = new Vector3(0,0,0.5f);
 		searchResultImage.gameObject.transform.localScale = Vector3.zero;
 		searchResultImage.pixelInset = new Rect(Screen.width/2 - size/2,Screen.height/2 - size/2,size,size);		
@@ -342,7 +341,7 @@ public class DaylightGUI : MonoBehaviour {
 			text.text = "1 1 " + Globals.Instance.localization.GetString(Localization.ResourceKey.Hours);
 		}
 		else if (numHours > 1) {
-			text.text = string.Format("{0:d} {1}", (int)numHours, Globals.Instance.localization.GetString(Localization.ResourceKey.Hours));
+			text.text = string.Format("{0:d} {1}", numHours, Globals.Instance.localization.GetString(Localization.ResourceKey.Hours));
 		}
 		else if (numHours == 1) {
 			text.text = string.Format("1 " + Globals.Instance.localization.GetString(Localization.ResourceKey.Hour));
@@ -371,8 +370,7 @@ public class DaylightGUI : MonoBehaviour {
 			bool isAnotherFindable = false;
 			while(loop) {
 				foreach (Weapon w in Globals.Instance.Weapons) {
-					int num = (int)temporaryWeaponInventory[w];
-					w.NumInInventory = num;
+					w.NumInInventory = (int)temporaryWeaponInventory[w];
 				}
 				itemsFound.Clear();
 			

@@ -714,7 +714,6 @@ public class Globals : MonoBehaviour {
 		}
 		set {
 			tokenMojo = value;
-			tokenMojo = value;
 			if(tokenMojo < 0){
 				tokenMojo = 0;
 			}
@@ -771,13 +770,11 @@ public class Globals : MonoBehaviour {
 	/// returns exactly 1. An empty array throws here.
 	/// </summary>
 	private	AudioClip PickRandomClip(AudioClip[] clips){
-		AudioClip pick = null;
 		int i = (int)(UnityEngine.Random.value * clips.Length);
 		if(i >= clips.Length-1){
 			i = clips.Length-1;	
 		}
-		pick = clips[i];
-		return pick;		
+		return clips[i];		
 	}
 	
 	/// <summary>

@@ -83,8 +83,8 @@ public class PickLocationGUI : MonoBehaviour
 		Vector3 newCameraPosition = beginDragCameraPos;
 		// Horizontal drag is scaled by 1.5 across the screen width, so a full-width swipe pans 1.5
 		// units and a full-height swipe pans 1 unit.
-		newCameraPosition.x -= 1.5f * dragDelta.x / (float)Screen.width;
-		newCameraPosition.z -= dragDelta.y / (float)Screen.height;
+		newCameraPosition.x -= 1.5f * dragDelta.x / Screen.width;
+		newCameraPosition.z -= dragDelta.y / Screen.height;
 
 		// clamp
 		newCameraPosition.x = Mathf.Clamp(newCameraPosition.x, -0.72f, 0.72f);

@@ -315,8 +315,7 @@ public class SearchGUI : MonoBehaviour {
             // Restore our inventory of weapons for the reshuffle since we want to add new
             // weapons and avoid issues with double adding weapons.
             foreach (Weapon weapon in Globals.Instance.Weapons) {
-                int numInInventory = (int)backedUpWeaponQuantities[weapon];
-                weapon.NumInInventory = numInInventory;
+                weapon.NumInInventory = (int)backedUpWeaponQuantities[weapon];
             }
 
             itemsFound = new ArrayList();

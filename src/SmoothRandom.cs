@@ -11,16 +11,16 @@ public class SmoothRandom {
 	public Vector3 GetVector3 (float speed) {
 		
 		float x = Time.time * 0.01f * speed;
-		return new Vector3((float) Get().HybridMultifractal(x, 15.73f, 0.58f),
-            (float) Get().HybridMultifractal(x, 63.94f, 0.58f),
-            (float) Get().HybridMultifractal(x, 0.2f, 0.58f));
+		return new Vector3(Get().HybridMultifractal(x, 15.73f, 0.58f),
+            Get().HybridMultifractal(x, 63.94f, 0.58f),
+            Get().HybridMultifractal(x, 0.2f, 0.58f));
 	}
 	
 	public float Get(float speed) {
 		float x = Time.time * 0.01f * speed;	
 		// Time is scaled by 0.01 twice here, so at equal speed this drifts 100 times slower than
 		// GetVector3.
-		return (float) Get().HybridMultifractal(x * 0.01f, 15.7f, 0.65f);
+		return Get().HybridMultifractal(x * 0.01f, 15.7f, 0.65f);
 	}
 	
 	private FractalNoise Get() {
