@@ -799,13 +799,13 @@ public class Globals : MonoBehaviour {
 		}
 	}
 	public void RecordSpongecakes(ArrayList spongecakes){
-		ArrayList obs = new ArrayList();
-		foreach(Spongecake o in spongecakes){
+		ArrayList recs = new ArrayList();
+		foreach(Spongecake cake in spongecakes){
 			RecordedSpongecake rec = new RecordedSpongecake();
-			rec.position = o.transform.position;
-			obs.Add(rec);
+			rec.position = cake.transform.position;
+			recs.Add(rec);
 		}
-		placedSpongecakes[selectedEnvironmentName] = obs;
+		placedSpongecakes[selectedEnvironmentName] = recs;
 	}
 	/// <summary>
 	/// Unused spongecakes go back into the stock, and the environment's placements are dropped so
@@ -830,13 +830,13 @@ public class Globals : MonoBehaviour {
 		numMolotovsToThrow += molotovs.Count;
 	}
 	public void RecordBombs(ArrayList bombs){
-		ArrayList bbs = new ArrayList();
-		foreach(Bomb o in bombs){
+		ArrayList recs = new ArrayList();
+		foreach(Bomb bomb in bombs){
 			RecordedBomb rec = new RecordedBomb();
-			rec.position = o.transform.position;
-			bbs.Add(rec);
+			rec.position = bomb.transform.position;
+			recs.Add(rec);
 		}
-		placedBombs[selectedEnvironmentName] = bbs;
+		placedBombs[selectedEnvironmentName] = recs;
 	}
 	/// <summary>
 	/// Unused bombs go back into the stock, and the environment's bomb placements are dropped so
@@ -858,14 +858,14 @@ public class Globals : MonoBehaviour {
 		}
 	}
 	public void RecordSurvivors(ArrayList humans){
-		ArrayList hooms = new ArrayList();
-		placedSurvivors[selectedEnvironmentName] = hooms;
+		ArrayList recs = new ArrayList();
+		placedSurvivors[selectedEnvironmentName] = recs;
 		foreach(GameObject go in humans){
 			Human h = (Human)go.GetComponent(typeof(Human));
 			RecordedHuman rec = new RecordedHuman();
 			rec.position = h.transform.position;
 			rec.survivorName = h.SurvivorName;
-			hooms.Add(rec);
+			recs.Add(rec);
 		}
 	}
 	public IEnumerable GetRecordedHumans () {
